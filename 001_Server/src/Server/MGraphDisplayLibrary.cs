@@ -1,0 +1,19 @@
+namespace Valnodex.MGrammar
+{
+    public static class MGraphDisplayLibrary
+    {
+        public static MGraph ParseWithMx(string MxPath,string Code)
+        {
+            MGraph mgraph = new MGraph();
+            mgraph.Load(MxPath);
+            mgraph.ParseString(Code);
+            return mgraph;
+        }
+
+        public static MGraph Parse(string MgSource,string Code)
+        {
+            MGraph mgraph = new MGraph();
+            return mgraph;
+        }
+    }
+}
