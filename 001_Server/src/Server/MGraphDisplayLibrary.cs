@@ -1,3 +1,6 @@
+using System.IO;
+using System.Text;
+
 namespace Valnodex.MGrammar
 {
     public static class MGraphDisplayLibrary
@@ -13,6 +16,8 @@ namespace Valnodex.MGrammar
         public static MGraph Parse(string MgSource,string Code)
         {
             MGraph mgraph = new MGraph();
+            mgraph.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(MgSource)));
+            mgraph.ParseString(Code);
             return mgraph;
         }
     }
