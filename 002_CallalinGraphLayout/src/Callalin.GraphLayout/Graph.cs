@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Callalin.GraphLayout
 {
@@ -82,11 +83,39 @@ namespace Callalin.GraphLayout
 				return polygon->sides;
 			}
 		}
+
+		public unsafe string Label
+		{
+			set { NativeMethods.Set(node, "label", value); }
+		}
+
+		public unsafe ShapeType Shape
+		{
+			set { NativeMethods.agset(node, NativeMethods.ToAnsiString("shape"), NativeMethods.ShapeName(value)); }
+		}
+
+		public unsafe Point this[int Index]
+		{
+			get
+			{
+				polygon_t* polygon = (polygon_t*)node->u.shape_info;
+				return new Point(polygon->vertices[Index].x, polygon->vertices[Index].y);
+			}
+		}
 	}
 
 	public unsafe class Bezier
 	{
 		internal bezier* bezierInfo;
+
+		internal Bezier()
+		{
+		}
+
+		unsafe internal Bezier(Agedge_t* Edge)
+		{
+			bezierInfo = Edge->u.spl->list;
+		}
 
 		public unsafe int Size
 		{
@@ -101,6 +130,17 @@ namespace Callalin.GraphLayout
 		public unsafe Point EndArrowPos
 		{
 			get { return new Point(bezierInfo->@ep.x, bezierInfo->@ep.y); }
+		}
+
+		public unsafe Point[] Points
+		{
+			get
+			{
+				Point[] points = new Point[bezierInfo->size];
+				for (int i = 0; i < points.Length; i++)
+					points[i] = new Point(bezierInfo->list[i].x, bezierInfo->list[i].y);
+				return points;
+			}
 		}
 	}
 
@@ -124,6 +164,12 @@ namespace Callalin.GraphLayout
 			{
 				return edge == null ? new Bezier() : new Bezier(edge);
 			}
+		}
+
+		public unsafe bool ShowArrowHead
+		{
+			get { return new string(NativeMethods.agget(edge, NativeMethods.ToAnsiString("arrowhead"))) != "none"; }
+			set { NativeMethods.Set(edge, "arrowhead", value ? "normal" : "none"); }
 		}
 	}
 
@@ -151,9 +197,31 @@ namespace Callalin.GraphLayout
 		private double ranksep;
 		protected Direction Direction;
 
+		protected Graph(GraphType GraphType)
+		{
+			graph = NativeMethods.agopen(NativeMethods.ToAnsiString("graph"), GraphType == GraphType.Directed ? 1 : 0);
+			NativeMethods.agraphattr(graph, NativeMethods.ToAnsiString("rankdir"), NativeMethods.ToAnsiString("TB"));
+			NativeMethods.agraphattr(graph, NativeMethods.ToAnsiString("ranksep"), NativeMethods.ToAnsiString("0.5"));
+			NativeMethods.agnodeattr(graph, NativeMethods.ToAnsiString("label"), NativeMethods.ToAnsiString("\\N"));
+			NativeMethods.agnodeattr(graph, NativeMethods.ToAnsiString("shape"), NativeMethods.ToAnsiString("ellipse"));
+			NativeMethods.agedgeattr(graph, NativeMethods.ToAnsiString("arrowhead"), NativeMethods.ToAnsiString("normal"));
+			ranksep = 0.5;
+		}
+
 		protected double RankSep
 		{
 			get { return ranksep; }
+			set
+			{
+				ranksep = value;
+				NativeMethods.Set(graph, "ranksep", value.ToString(CultureInfo.InvariantCulture));
+			}
+		}
+
+		private void SetDirection()
+		{
+			string[] rankdir = { "TB", "BT", "LR", "RL" };
+			NativeMethods.Set(graph, "rankdir", rankdir[(int)Direction]);
 		}
 
 		private void FreeGraph()
@@ -177,6 +245,7 @@ namespace Callalin.GraphLayout
 
 		protected LayoutInfo Layout(Engine engine)
 		{
+			layoutInfo = new LayoutInfo();
 			NativeMethods.gvFreeLayout(context, graph);
 			SetDirection();
 			NativeMethods.gvLayout(context, graph, NativeMethods.EngineName(engine));

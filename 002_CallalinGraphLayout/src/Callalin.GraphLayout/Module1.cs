@@ -5,43 +5,43 @@ using System.Security;
 using Callalin.GraphLayout;
 
 internal unsafe class NativeMethods {
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agedge_t* agnxtout(Agraph_t* p0, Agedge_t* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agedge_t* agfstout(Agraph_t* p0, Agnode_t* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agnode_t* agnxtnode(Agraph_t* p0, Agnode_t* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agnode_t* agfstnode(Agraph_t* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int gvLayout(GVC_s* p0, Agraph_t* p1, sbyte* p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agedge_t* agedge(Agraph_t* p0, Agnode_t* p1, Agnode_t* p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agnode_t* agnode(Agraph_t* p0, sbyte* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int gvFreeContext(GVC_s* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void agclose(Agraph_t* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int gvFreeLayout(GVC_s* p0, Agraph_t* p1);
 
@@ -53,7 +53,7 @@ internal unsafe class NativeMethods {
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int fclose(_iobuf* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agraph_t* agread(_iobuf* p0);
 
@@ -61,23 +61,23 @@ internal unsafe class NativeMethods {
 	[SuppressUnmanagedCodeSecurity]
 	public static extern _iobuf* fopen(sbyte* p0, sbyte* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agsym_t* agedgeattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agsym_t* agnodeattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agsym_t* agraphattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern Agraph_t* agopen(sbyte* p0, int p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern GVC_s* gvContext();
 
@@ -85,11 +85,11 @@ internal unsafe class NativeMethods {
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int strcmpi(sbyte* p0, sbyte* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern sbyte* agget(void* p0, sbyte* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int agset(void* p0, sbyte* p1, sbyte* p2);
 
@@ -115,6 +115,11 @@ internal unsafe class NativeMethods {
 		return buffer;
 	}
 
+	internal static void Set(void* Object, string Name, string Value)
+	{
+		agset(Object, ToAnsiString(Name), ToAnsiString(Value));
+	}
+
 	internal static sbyte* EngineName(Engine engine)
 	{
 		return ToAnsiString(engine.ToString().ToLower());
@@ -125,3 +130,38 @@ internal unsafe class NativeMethods {
 		return ToAnsiString(shape.ToString().ToLower());
 	}
 }
+
+// The Graphviz structs as stubs/graphviz/graphviz.h declares them, field for field up to the last field read.
+internal struct pointf { public double x, y; }
+
+internal struct boxf { public pointf LL, UR; }
+
+internal unsafe struct AgraphInfo { public boxf bb; }
+
+internal unsafe struct Agraph_t { public void* cg; public AgraphInfo u; }
+
+internal unsafe struct AgnodeInfo { public pointf coord; public double width, height; public void* shape_info; }
+
+internal unsafe struct Agnode_t { public void* cg; public sbyte* name; public AgnodeInfo u; }
+
+internal unsafe struct AgedgeInfo { public splines* spl; }
+
+internal unsafe struct Agedge_t { public void* cg; public Agnode_t* tail, head; public AgedgeInfo u; }
+
+internal unsafe struct splines { public bezier* list; }
+
+internal unsafe struct bezier { public pointf* list; public int size, sflag, eflag; public pointf sp, ep; }
+
+internal unsafe struct polygon_t
+{
+	public int regular, peripheries, sides;
+	public double orientation, distortion, skew;
+	public int option;
+	public pointf* vertices;
+}
+
+internal struct GVC_s { }
+
+internal struct Agsym_t { }
+
+internal struct _iobuf { }
