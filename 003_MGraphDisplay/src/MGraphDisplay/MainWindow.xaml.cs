@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using Microsoft.Win32;
 using Valnodex.MGrammar;
 using Callalin.WPFGraph;
@@ -13,6 +14,7 @@ using Node = Callalin.WPFGraph.Node;
 namespace Callalin.MGrammar {
 	public partial class MainWindow: Window {
 		Callalin.Configuration.Configuration c;
+		ScaleTransform zoom = new ScaleTransform();
 
 		public MainWindow() {
 			InitializeComponent();
@@ -22,6 +24,7 @@ namespace Callalin.MGrammar {
 			OpenMx.Click += (object o, RoutedEventArgs evt) => { c["mx"] = GetPath(c["mx"], "Mx Files (*.mx)|*.mx"); GrammarTextBlock.Text = ""; };
 			OpenInstance.Click += (object o, RoutedEventArgs evt) => { c["instance"] = GetPath(c["instance"], ""); CodeTextBlock.Text = c["instance"] == "" ? "" : File.ReadAllText(c["instance"]); GrammarTextBlock.Text = ""; };
 			OpenMg.Click += (object o, RoutedEventArgs evt) => c["mg"] = GetPath(c["mg"], "Mg Files (*.mg)|*.mg");
+			Zoom.ValueChanged += (object o, RoutedPropertyChangedEventArgs<double> evt) => zoom.ScaleX = zoom.ScaleY = evt.NewValue;
 		}
 
 
@@ -37,7 +40,9 @@ namespace Callalin.MGrammar {
 			GenGraph(graph, gRoot, g.Root);
 
 			CodeTextBlock.Text = text;
-			ScrollViewer sv = new ScrollViewer { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = graph.Layout() };
+			Canvas canvas = graph.Layout();
+			canvas.LayoutTransform = zoom;
+			ScrollViewer sv = new ScrollViewer { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = canvas };
 			DisplayGrid.Children.Clear();
 			DisplayGrid.Children.Add(sv);
 			if(c["mg"] != "" && File.Exists(c["mg"]))
