@@ -115,9 +115,9 @@ internal unsafe class NativeMethods {
 		return buffer;
 	}
 
-	internal static void Set(void* Object, string Name, string Value)
+	internal static void Set(void* Target, string Name, string Value)
 	{
-		agset(Object, ToAnsiString(Name), ToAnsiString(Value));
+		agset(Target, ToAnsiString(Name), ToAnsiString(Value));
 	}
 
 	internal static sbyte* EngineName(Engine engine)
