@@ -79,6 +79,9 @@ public class GraphLayoutTests
 			Node node = graph.AddNode("box");
 			node.Shape = ShapeType.Rectangle;
 			node.Label = "a much longer label";
+			// A name of more bytes than characters
+			string euros = new string('\u20AC', 1000);
+			Assert.Equal(euros, graph.AddNode(euros).Name);
 			graph.Layout(Direction.Top2Bottom);
 			Assert.Equal(4, node.Sides);
 			Assert.True(node.Dimensions.Width > node.Dimensions.Height);

@@ -110,7 +110,8 @@ internal unsafe class NativeMethods {
 
 	internal static sbyte* ToAnsiString(string s)
 	{
-		sbyte* buffer = (sbyte*)malloc((uint)(s.Length + 1));
+		// at most 3 bytes a character, in a multibyte ANSI code page or in UTF-8 (Mono), and the closing 0
+		sbyte* buffer = (sbyte*)malloc((uint)System.Text.Encoding.UTF8.GetMaxByteCount(s.Length));
 		CopyToAnsi(s, buffer);
 		return buffer;
 	}

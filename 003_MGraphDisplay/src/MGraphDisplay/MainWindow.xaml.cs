@@ -89,6 +89,10 @@ namespace Callalin.MGrammar {
 				MessageBox.Show("Instance document not selected.");
 				return false;
 			}
+			if(!File.Exists(MxPath) || !File.Exists(InstanceDocPath)) {
+				MessageBox.Show("MGrammar or instance document not found.");
+				return false;
+			}
 			return true;
 		}
 	}
