@@ -1,5 +1,5 @@
 /* Stands in for the old Graphviz API (libgraph's agopen, agnode, agedge, ... and gvc's gvLayout) that
-   Callalin.GraphLayout calls: it keeps the graph in the structs below, which Module1.cs mirrors field for
+   Callalin.GraphLayout calls: it keeps the graph in the structs below, which NativeMethods.cs mirrors field for
    field up to the last field it reads, and hands each layout to Debian's Graphviz (cgraph, 2.42). */
 #ifndef GRAPHVIZ_STAND_IN_H
 #define GRAPHVIZ_STAND_IN_H
