@@ -124,12 +124,12 @@ namespace Callalin.GraphLayout
 
 		public unsafe bool HasEndArrow
 		{
-			get { return bezierInfo->eflag != 0 ? true : false; }
+			get { return bezierInfo->eflag != 0; }
 		}
 
 		public unsafe Point EndArrowPos
 		{
-			get { return new Point(bezierInfo->@ep.x, bezierInfo->@ep.y); }
+			get { return new Point(bezierInfo->ep.x, bezierInfo->ep.y); }
 		}
 
 		public unsafe Point[] Points
@@ -232,8 +232,7 @@ namespace Callalin.GraphLayout
 
 		protected Node AddNode(string Name)
 		{
-			sbyte* temp = NativeMethods.ToAnsiString(Name);
-			Agnode_t* node = NativeMethods.agnode(graph, temp);
+			Agnode_t* node = NativeMethods.agnode(graph, NativeMethods.ToAnsiString(Name));
 			return new Node(node);
 		}
 
@@ -250,8 +249,8 @@ namespace Callalin.GraphLayout
 			SetDirection();
 			NativeMethods.gvLayout(context, graph, NativeMethods.EngineName(engine));
 
-			layoutInfo.Dimensions.Width = (graph->u.bb).UR.x - (graph->u.bb).LL.x;
-			layoutInfo.Dimensions.Height = (graph->u.bb).UR.y - (graph->u.bb).LL.y;
+			layoutInfo.Dimensions.Width = graph->u.bb.UR.x - graph->u.bb.LL.x;
+			layoutInfo.Dimensions.Height = graph->u.bb.UR.y - graph->u.bb.LL.y;
 
 			Agnode_t* node = NativeMethods.agfstnode(graph);
 			while (node != null)
