@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
 using Callalin.GraphLayout;
@@ -7,75 +6,75 @@ using Callalin.GraphLayout;
 internal unsafe class NativeMethods {
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agedge_t* agnxtout(Agraph_t* p0, Agedge_t* p1);
+	public static extern Agedge_t* agnxtout(Agraph_t* Graph, Agedge_t* Edge);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agedge_t* agfstout(Agraph_t* p0, Agnode_t* p1);
+	public static extern Agedge_t* agfstout(Agraph_t* Graph, Agnode_t* Node);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agnode_t* agnxtnode(Agraph_t* p0, Agnode_t* p1);
+	public static extern Agnode_t* agnxtnode(Agraph_t* Graph, Agnode_t* Node);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agnode_t* agfstnode(Agraph_t* p0);
+	public static extern Agnode_t* agfstnode(Agraph_t* Graph);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int gvLayout(GVC_s* p0, Agraph_t* p1, sbyte* p2);
+	public static extern int gvLayout(GVC_s* Context, Agraph_t* Graph, sbyte* Engine);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agedge_t* agedge(Agraph_t* p0, Agnode_t* p1, Agnode_t* p2);
+	public static extern Agedge_t* agedge(Agraph_t* Graph, Agnode_t* Tail, Agnode_t* Head);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agnode_t* agnode(Agraph_t* p0, sbyte* p1);
+	public static extern Agnode_t* agnode(Agraph_t* Graph, sbyte* Name);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int gvFreeContext(GVC_s* p0);
+	public static extern int gvFreeContext(GVC_s* Context);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void agclose(Agraph_t* p0);
+	public static extern void agclose(Agraph_t* Graph);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int gvFreeLayout(GVC_s* p0, Agraph_t* p1);
+	public static extern int gvFreeLayout(GVC_s* Context, Agraph_t* Graph);
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void free(void* p0);
+	public static extern void free(void* Memory);
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int fclose(_iobuf* p0);
+	public static extern int fclose(_iobuf* File);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agraph_t* agread(_iobuf* p0);
+	public static extern Agraph_t* agread(_iobuf* File);
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern _iobuf* fopen(sbyte* p0, sbyte* p1);
+	public static extern _iobuf* fopen(sbyte* Path, sbyte* Mode);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agsym_t* agedgeattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
+	public static extern Agsym_t* agedgeattr(Agraph_t* Graph, sbyte* Name, sbyte* Value);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agsym_t* agnodeattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
+	public static extern Agsym_t* agnodeattr(Agraph_t* Graph, sbyte* Name, sbyte* Value);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agsym_t* agraphattr(Agraph_t* p0, sbyte* p1, sbyte* p2);
+	public static extern Agsym_t* agraphattr(Agraph_t* Graph, sbyte* Name, sbyte* Value);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern Agraph_t* agopen(sbyte* p0, int p1);
+	public static extern Agraph_t* agopen(sbyte* Name, int Kind);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
@@ -83,23 +82,23 @@ internal unsafe class NativeMethods {
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int strcmpi(sbyte* p0, sbyte* p1);
+	public static extern int strcmpi(sbyte* First, sbyte* Second);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern sbyte* agget(void* p0, sbyte* p1);
+	public static extern sbyte* agget(void* Object, sbyte* Name);
 
 	[DllImport("graphviz", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern int agset(void* p0, sbyte* p1, sbyte* p2);
+	public static extern int agset(void* Object, sbyte* Name, sbyte* Value);
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void* malloc(uint p0);
+	public static extern void* malloc(uint Size);
 
 	[DllImport("msvcr80", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern sbyte* strcpy(sbyte* p0, sbyte* p1);
+	public static extern sbyte* strcpy(sbyte* Destination, sbyte* Source);
 
 	internal static void CopyToAnsi(string str, sbyte* ansi)
 	{
