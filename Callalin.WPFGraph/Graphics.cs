@@ -172,9 +172,8 @@ namespace Callalin.WPFGraph
         {
             get
             {
-                var l = Points.Count;
                 if (HasEndArrow)
-                    return new ArrowData(Points[l - 1], EndArrowPos, Brushes.Black, null);
+                    return new ArrowData(Points[Points.Count - 1], EndArrowPos, Brushes.Black, null);
                 return null;
             }
         }

@@ -427,7 +427,7 @@ xaml_point(point) ::= <<
         {
             FromNode = AddNode(FromNode);
             ToNode = AddNode(ToNode);
-            Callalin.GraphLayout.Edge NewEdge = base.AddEdge((Callalin.GraphLayout.Node)FromNode.glNode, (Callalin.GraphLayout.Node)ToNode.glNode);
+            Callalin.GraphLayout.Edge NewEdge = base.AddEdge(FromNode.glNode, ToNode.glNode);
             NewEdge.ShowArrowHead = this.ShowArrowHeads;
             Edge NewWPFEdge = new Edge();
 			NewWPFEdge.ShowArrowHead = ShowArrowHeads;
