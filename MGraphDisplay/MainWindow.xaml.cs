@@ -13,17 +13,17 @@ using Node = Callalin.WPFGraph.Node;
 
 namespace Callalin.MGrammar {
 	public partial class MainWindow: Window {
-		Callalin.Configuration.Configuration c;
+		Callalin.Configuration.Configuration configuration;
 		ScaleTransform zoom = new ScaleTransform();
 
 		public MainWindow() {
 			InitializeComponent();
-			c = new Callalin.Configuration.Configuration();
-			if(c["mx"] != "" && c["instance"] != "") Display(c["mx"], c["instance"]);
-			DisplayMGraph.Click += (object o, RoutedEventArgs evt) => Display(c["mx"], c["instance"]);
-			OpenMx.Click += (object o, RoutedEventArgs evt) => { c["mx"] = GetPath(c["mx"], "Mx Files (*.mx)|*.mx"); GrammarTextBlock.Text = ""; };
-			OpenInstance.Click += (object o, RoutedEventArgs evt) => { c["instance"] = GetPath(c["instance"], ""); CodeTextBlock.Text = c["instance"] == "" ? "" : File.ReadAllText(c["instance"]); GrammarTextBlock.Text = ""; };
-			OpenMg.Click += (object o, RoutedEventArgs evt) => c["mg"] = GetPath(c["mg"], "Mg Files (*.mg)|*.mg");
+			configuration = new Callalin.Configuration.Configuration();
+			if(configuration["mx"] != "" && configuration["instance"] != "") Display(configuration["mx"], configuration["instance"]);
+			DisplayMGraph.Click += (object o, RoutedEventArgs evt) => Display(configuration["mx"], configuration["instance"]);
+			OpenMx.Click += (object o, RoutedEventArgs evt) => { configuration["mx"] = GetPath(configuration["mx"], "Mx Files (*.mx)|*.mx"); GrammarTextBlock.Text = ""; };
+			OpenInstance.Click += (object o, RoutedEventArgs evt) => { configuration["instance"] = GetPath(configuration["instance"], ""); CodeTextBlock.Text = configuration["instance"] == "" ? "" : File.ReadAllText(configuration["instance"]); GrammarTextBlock.Text = ""; };
+			OpenMg.Click += (object o, RoutedEventArgs evt) => configuration["mg"] = GetPath(configuration["mg"], "Mg Files (*.mg)|*.mg");
 			Zoom.ValueChanged += (object o, RoutedPropertyChangedEventArgs<double> evt) => zoom.ScaleX = zoom.ScaleY = evt.NewValue;
 		}
 
@@ -45,8 +45,8 @@ namespace Callalin.MGrammar {
 			ScrollViewer sv = new ScrollViewer { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = canvas };
 			DisplayGrid.Children.Clear();
 			DisplayGrid.Children.Add(sv);
-			if(c["mg"] != "" && File.Exists(c["mg"]))
-				GrammarTextBlock.Text = File.ReadAllText(c["mg"]);
+			if(configuration["mg"] != "" && File.Exists(configuration["mg"]))
+				GrammarTextBlock.Text = File.ReadAllText(configuration["mg"]);
 			else
 				GrammarTextBlock.Text = "";
 		}
